@@ -60,6 +60,7 @@ namespace Moonlight
             if (!Methods.IsDwmCompositionEnabled())
             {
                 Application.Current.Shutdown();
+                return;
             }
             UpdateExplorerWindowSpace();
             // The window handle exists once the window is loaded, so this runs here rather than in
